@@ -12,8 +12,8 @@ internal  class ViaductDeckTransation
   private static System.Reflection.MethodInfo _GetOutputParametersMethod;
   /// <summary>
   /// Runs once per process: rebuilds the proxy library when it is absent or older than the
-  /// template, then binds its methods. If the library exists but the template does not, the method
-  /// returns early and every forwarding call later meets null method fields.
+  /// template, then binds its methods. If the library exists but the template does not, the existing
+  /// library is bound as it is.
   /// </summary>
   static ViaductDeckTransation()
   {
@@ -44,12 +44,6 @@ internal  class ViaductDeckTransation
         {
           isNeedForceUpdateCache=true;
         }
-      }
-      else
-      {
-        // An existing library is never loaded without its template beside it, so nothing is bound
-        // here.
-        return;
       }
     }
     if (isNeedForceUpdateCache)

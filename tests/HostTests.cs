@@ -57,7 +57,9 @@ public class HostTests
     Assert.True(File.GetLastWriteTime(proxy)>Built.AddMinutes(1));
     File.SetLastWriteTime(proxy, Built);
     File.Delete(template);
-    Assert.NotEqual(0, RunHost(folder, "Draw").exitCode);
+    var (exitCode, output)=RunHost(folder, "Draw");
+    Assert.Equal(0, exitCode);
+    Assert.Equal("Draw"+Values, output.TrimEnd());
     Assert.Equal(Built, File.GetLastWriteTime(proxy));
   }
 
