@@ -65,8 +65,7 @@ internal  class ViaductDeckTransation
   }
   private static void InitializeMethods(string dllFile)
   {
-    // Load or binding failures are swallowed, leaving the fields null; the forwarding calls then
-    // throw when invoked.
+    // Load or binding failures are thrown with their cause rather than leaving the fields null.
     try
     {
       System.Reflection.Assembly proxyDLL= System.Reflection.Assembly.LoadFrom(dllFile);
@@ -77,8 +76,9 @@ internal  class ViaductDeckTransation
       _GetOutputParametersMethod=proxyType.GetMethod("GetOutputParameters");
       _subassemblyProxy=System.Activator.CreateInstance(proxyType);
     }
-    catch (Exception)
+    catch (Exception ex)
     {
+      throw new System.ApplicationException("Failed to load the proxy library "+dllFile, ex);
     }
   }
   static void CompileCodes(string sourceCodes, string[] assembliesReferenced, string outputDLLPath)
@@ -90,7 +90,7 @@ internal  class ViaductDeckTransation
       var result = provider2.CompileAssemblyFromSource(cp, sourceCodes);
       if (result.Errors.HasErrors)
       {
-        throw new System.ApplicationException("Failed to compile assembly from source!"+result.Errors.ToString());
+        throw new System.ApplicationException("Failed to compile assembly from source!"+Environment.NewLine+string.Join(Environment.NewLine, System.Linq.Enumerable.Cast<object>(result.Errors)));
       }
     }
   }
