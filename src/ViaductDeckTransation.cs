@@ -22,10 +22,10 @@ internal  class ViaductDeckTransation
     _GetLogicalNamesMethod=null;
     _GetInputParametersMethod=null;
     _GetOutputParametersMethod=null;
-    string assemlyPath=System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-    string dllPath=System.IO.Path.Combine(assemlyPath, "9e93fd2fce8243f589ac65ebae53489e_Proxy.dll");
-    string currentDLLPath=System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-    string templatePath=System.IO.Path.Combine(currentDLLPath, "ProxyDllTemplate.tpl");
+    string assemblyDirectory=System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+    string dllPath=System.IO.Path.Combine(assemblyDirectory, "9e93fd2fce8243f589ac65ebae53489e_Proxy.dll");
+    string executableDirectory=System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+    string templatePath=System.IO.Path.Combine(executableDirectory, "ProxyDllTemplate.tpl");
     bool isNeedForceUpdateCache=false;
     // A missing library forces a rebuild; the template is then read with no existence check, so a
     // missing template throws from the static constructor.
