@@ -53,9 +53,9 @@ internal  class ViaductDeckTransation
       strproxy_Class=strproxy_Class.Replace("%XamlFileName_Proxy%", "9e93fd2fce8243f589ac65ebae53489e");
       strproxy_Class=strproxy_Class.Replace("%Version_Proxy%", "13.5.131.0");
       string sReferenceDLLFile_windowsForms="System.Windows.Forms.dll";
-      string sReferenceDLLFile_mscorlib="Microsoft.CSharp.dll";
+      string sReferenceDLLFile_microsoftCSharp="Microsoft.CSharp.dll";
       string sReferenceDLLFile_System="System.dll";
-      string[] assembliesReferenced=new string[] { sReferenceDLLFile_windowsForms, sReferenceDLLFile_mscorlib, sReferenceDLLFile_System };
+      string[] assembliesReferenced=new string[] { sReferenceDLLFile_windowsForms, sReferenceDLLFile_microsoftCSharp, sReferenceDLLFile_System };
       // The old file is removed first so a failed compile leaves no stale library to load.
       if (System.IO.File.Exists(dllPath))
         System.IO.File.Delete(dllPath);
@@ -85,9 +85,9 @@ internal  class ViaductDeckTransation
   {
     // The output goes straight to the given path, not to memory.
     System.CodeDom.Compiler.CompilerParameters cp = new System.CodeDom.Compiler.CompilerParameters(assembliesReferenced, outputDLLPath, true) { GenerateExecutable = false };
-    using ( Microsoft.CSharp.CSharpCodeProvider provider2 = new Microsoft.CSharp.CSharpCodeProvider ())
+    using ( Microsoft.CSharp.CSharpCodeProvider provider = new Microsoft.CSharp.CSharpCodeProvider ())
     {
-      var result = provider2.CompileAssemblyFromSource(cp, sourceCodes);
+      var result = provider.CompileAssemblyFromSource(cp, sourceCodes);
       if (result.Errors.HasErrors)
       {
         throw new System.ApplicationException("Failed to compile assembly from source!"+Environment.NewLine+string.Join(Environment.NewLine, System.Linq.Enumerable.Cast<object>(result.Errors)));
